@@ -131,9 +131,13 @@ public class Scene
 
     public bool Tap(string what)
     {
-        List<Transform> visible = Visible();
-        Transform t = int.TryParse(what, out int number) ? shown.ElementAtOrDefault(number - 1) : visible.FirstOrDefault(v => v.name == what);
-        if (t == null || !visible.Contains(t)) return false;
+        return Tap(int.TryParse(what, out int number) ? shown.ElementAtOrDefault(number - 1) : Visible().FirstOrDefault(v => v.name == what));
+    }
+
+    /// <summary>What a tap on the object does in the Unity scene; a hidden object can't be tapped.</summary>
+    public bool Tap(Transform t)
+    {
+        if (t == null || !Visible().Contains(t)) return false;
         if (t == controller.backTransform) controller.BackToMainMenu();
         else if (t == controller.exitTransform) controller.Exit();
         else if (t.GetComponent<MenuItemHandler>()) t.GetComponent<MenuItemHandler>().OnClick();

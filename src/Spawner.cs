@@ -113,27 +113,25 @@ public class Spawner : MonoBehaviour
     {
         RequestClearLevel();
         objects = new int[rowsCount * objectsCount];
-        // Random.Range with int bounds excludes the upper bound, so this picks 1 to Length-1 and
-        // the last group is never chosen; the pick is then shifted back to a zero-based index.
-        int group1 = Random.Range(1, contextGameMap.groups.Length);
+        // Random.Range with int bounds excludes the upper bound, so this picks 1 to Length; the
+        // pick is then shifted back to a zero-based index.
+        int group1 = Random.Range(1, contextGameMap.groups.Length + 1);
         ContextGroup g1 = contextGameMap.groups[group1 - 1];
         int group2 = group1;
-        // Needs at least three groups in the map, since with fewer the retry can never find a
+        // Needs at least two groups in the map, since with fewer the retry can never find a
         // second group.
         while (group2 == group1)
         {//Get different group
-            group2 = Random.Range(1, contextGameMap.groups.Length);
+            group2 = Random.Range(1, contextGameMap.groups.Length + 1);
         }
         ContextGroup g2 = contextGameMap.groups[group2 - 1];
 
-        // No minus one here, so the odd item is taken from indexes 1 to Length-1 of the other
-        // group.
-        int foreignIndex = g2.items[Random.Range(1, g2.items.Length)];
+        // The odd item is taken from any index of the other group.
+        int foreignIndex = g2.items[Random.Range(0, g2.items.Length)];
         //Generate predefined items
         int item;
-        // Upper bound is excluded, so with 3 items the odd position is 1 or 2 and the last slot
-        // never holds it.
-        int foreignlyPosition = Random.Range(1, rowsCount * objectsCount);
+        // Upper bound is excluded, so with 3 items the odd position is 1, 2 or 3.
+        int foreignlyPosition = Random.Range(1, rowsCount * objectsCount + 1);
         for (int i = 0; i < rowsCount * objectsCount; i++)
         {
             if (i == foreignlyPosition - 1)
@@ -141,14 +139,14 @@ public class Spawner : MonoBehaviour
                 objects[i] = foreignIndex;
                 continue;
             }
-            item = g1.items[Random.Range(1, g1.items.Length) - 1];
+            item = g1.items[Random.Range(1, g1.items.Length + 1) - 1];
             int fails = 0;
             // Retries until the item is not already used. After 100 tries it gives up and keeps a
             // duplicate, so a small group cannot hang the loop.
             while (objects.Contains(item))
             {
                 fails++;
-                item = g1.items[Random.Range(1, g1.items.Length) - 1];
+                item = g1.items[Random.Range(1, g1.items.Length + 1) - 1];
                 Debug.Log(item);
                 if (fails == 100)
                 {
@@ -258,11 +256,11 @@ public class Spawner : MonoBehaviour
             int onlyToCount = objects[objectsToCount];
             for (int i = 1; i <= objectsToCount - 1; i++)
             {
-                int r = Random.Range(1, rowsCount * objectsCount);
+                int r = Random.Range(0, rowsCount * objectsCount);
                 while (objects[r] == onlyToCount)
                 {
                     //re-assign count item;
-                    r = Random.Range(1, rowsCount * objectsCount);
+                    r = Random.Range(0, rowsCount * objectsCount);
                 }
                 objects[r] = onlyToCount;
             }
@@ -427,12 +425,12 @@ public class Spawner : MonoBehaviour
             objects[i] = item;
         }
 
-        // The upper bound is excluded, so the last card is never one of the matching pair.
-        firstMatching = Random.Range(1, rowsCount * objectsCount);
-        secondMatching = Random.Range(1, rowsCount * objectsCount);
+        // The upper bound is excluded, so any card from 1 to the last can be one of the pair.
+        firstMatching = Random.Range(1, rowsCount * objectsCount + 1);
+        secondMatching = Random.Range(1, rowsCount * objectsCount + 1);
         while (firstMatching == secondMatching)
         {
-            secondMatching = Random.Range(1, rowsCount * objectsCount);
+            secondMatching = Random.Range(1, rowsCount * objectsCount + 1);
         }
         // Copies the first card's picture onto the second, so exactly these two make the pair.
         objects[secondMatching - 1] = objects[firstMatching - 1];

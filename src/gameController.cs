@@ -432,7 +432,9 @@ public class GameController : MonoBehaviour
                 this.StartCoroutine(MonkeyFlip());
                 break;
             case "ActionHop":
+                this.HidePettingItems();
                 monkey.RequestHopRight();
+                this.bringBackPettingMenu = true;
                 break;
             case "ActionHappy":
                 this.StartCoroutine(MonkeyHappy());
@@ -771,8 +773,9 @@ public class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Like the main menu, this is built once and only faded back in afterwards. Sub-items start
-    /// visible but are never faded in here, so rows appear only through ExtendPettingMenu.
+    /// Like the main menu, this is built once and only faded back in afterwards. Sub-items start at
+    /// the prefab's zero scale and are never faded in here, so rows appear only through
+    /// ExtendPettingMenu.
     /// </summary>
     private void ShowPettingMenu()
     {
@@ -885,8 +888,13 @@ public class GameController : MonoBehaviour
     {
         if (this.bringBackPettingMenu && monkey.IsInIddle())
         {
-            ShowPettingMenu();
+            if (!this.lockedChange)
+            {
+                ShowPettingMenu();
+            }
             bringBackPettingMenu = false;
+            this.lockedChange = false;
+            this.clickDisabled = false;
         }
 
         if (hideTextRequested)
