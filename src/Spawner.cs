@@ -493,7 +493,7 @@ public class Spawner : MonoBehaviour
         if (levelCountDown == 0)
         {
             level += 1;
-            levelCountDown = defaultLevelCountDown;
+            levelCountDown = gameMode == "context" ? defaultLevelCountDown * 2 : defaultLevelCountDown;
             controller.AddScoreToCart(2);
         }
         else
@@ -660,9 +660,9 @@ public class Spawner : MonoBehaviour
 
         if (newLevelRequested == true)
         {
-            // Counts down 0.3 per frame, not by elapsed time, so from 3 the delay is about 10
-            // frames.
-            if (newLevelAfter > 0) newLevelAfter -= 0.3f;
+            // Counts down 18 per second (0.3 a frame at 60 frames a second), so from 3 the delay
+            // is about a sixth of a second at any frame rate.
+            if (newLevelAfter > 0) newLevelAfter -= 18f * Time.deltaTime;
             else
             {
                 for (int i = 1; i <= 15; i++)

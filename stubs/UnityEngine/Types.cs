@@ -117,6 +117,7 @@ namespace UnityEngine
         public static float Abs(float f) { return System.Math.Abs(f); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * System.Math.Clamp(t, 0f, 1f); }
         public static int RoundToInt(float f) { return (int)System.Math.Round(f); }
+        public static float Max(float a, float b) { return System.Math.Max(a, b); }
         public static int Min(int a, int b) { return System.Math.Min(a, b); }
         public static int Min(params int[] values) { return System.Linq.Enumerable.Min(values); }
     }
