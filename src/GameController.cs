@@ -748,14 +748,14 @@ public class GameController : MonoBehaviour
     {
         for (int i = 1; i <= pettingMenuData.items.Length; i++)
         {
-            MenuItemData item = pettingMenuData.items.GetValue(i - 1) as MenuItemData;
+            MenuItemData item = pettingMenuData.items[i - 1];
             int positionCoefX = i;
             int positionCoefY = 1;
             if (item.children.Length > 0)
             {
                 for (int y = 1; y <= item.children.Length; y++)
                 {
-                    MenuItemData child = item.children.GetValue(y - 1) as MenuItemData;
+                    MenuItemData child = item.children[y - 1];
                     if (child.stored)
                     {
                         if (gameData.IsItemActvive(child.name))
@@ -803,7 +803,7 @@ public class GameController : MonoBehaviour
         int startX = Mathf.RoundToInt((Screen.width - (size * (pettingMenuData.items.Length - 1))) / 2) - (margin * (pettingMenuData.items.Length - 1));
         for (int i = 1; i <= pettingMenuData.items.Length; i++)
         {
-            MenuItemData item = pettingMenuData.items.GetValue(i - 1) as MenuItemData;
+            MenuItemData item = pettingMenuData.items[i - 1];
 
             Transform instance = Instantiate(menuItemPrefab);
             instance.name = item.name;
@@ -825,7 +825,7 @@ public class GameController : MonoBehaviour
                 int childrenStartX = Mathf.RoundToInt((Screen.width - (size * (item.children.Length - 1))) / 2) - (margin * (item.children.Length - 1));
                 for (int y = 1; y <= item.children.Length; y++)
                 {
-                    MenuItemData child = item.children.GetValue(y - 1) as MenuItemData;
+                    MenuItemData child = item.children[y - 1];
                     iconsCount = item.children.Length + 2;
 
                     Transform instanceC = Instantiate(menuItemPrefab);

@@ -8,7 +8,7 @@ public class MenuItemHandler : MonoBehaviour{
         Debug.Log("Menu clicked");
         // Passes the GameObject's name, not menuItemData; SetController must be called before any
         // click.
-        controller.LoadGame(this.name.ToString());
+        controller.LoadGame(this.name);
     }
     public void SetController(GameController gc)
     {

@@ -193,8 +193,8 @@ public class Spawner : MonoBehaviour
                 // 1200-wide screen the cell is 400 wide, so column 1 is centred at x = 200.
                 go.SetPositionAndRotation(new Vector3(col * x - Screen.width / objectsCount / 2, row * y - Screen.height / rowsCount / 2, 0), Quaternion.identity);
                 card.SetPositionAndRotation(new Vector3(col * x - Screen.width / objectsCount / 2, row * y - Screen.height / rowsCount / 2, 0), Quaternion.identity);
-                float w = (float)Screen.height / (float)rowsCount / objectSpriteWidth;
-                float h = (float)Screen.width / (float)objectsCount / objectSpritHeight;
+                float w = (float)Screen.height / rowsCount / objectSpriteWidth;
+                float h = (float)Screen.width / objectsCount / objectSpritHeight;
                 // Shrinks the items when a cell is smaller than the sprite. The factor comes from
                 // the cell's shorter side; for example, a 300-high cell with a 400 sprite gives
                 // 0.75.
@@ -248,7 +248,7 @@ public class Spawner : MonoBehaviour
             objects[i] = item;
         }
 
-        while (lastCount == objectsToCount) objectsToCount = Mathf.Min(5, Random.Range(1, Mathf.RoundToInt(rowsCount * objectsCount)));
+        while (lastCount == objectsToCount) objectsToCount = Mathf.Min(5, Random.Range(1, rowsCount * objectsCount));
         lastCount = objectsToCount;
         if (objectsToCount != 0)
         {
@@ -308,7 +308,7 @@ public class Spawner : MonoBehaviour
         objectsCount = 1;
         rowsCount = selectionfields;
         int check = objectsToCount;
-        while (rightSelection == lastRightSelection) rightSelection = UnityEngine.Random.Range(1, selections + 1);
+        while (rightSelection == lastRightSelection) rightSelection = Random.Range(1, selections + 1);
         lastRightSelection = rightSelection;
 
         // Slot 0 holds the right count, so none of the wrong numbers can repeat it or each other.
@@ -461,8 +461,8 @@ public class Spawner : MonoBehaviour
 
                 go.SetPositionAndRotation(new Vector3(col * x - Screen.width / objectsCount / 2, row * y - Screen.height / rowsCount / 2, 0), Quaternion.identity);
                 card.SetPositionAndRotation(new Vector3(col * x - Screen.width / objectsCount / 2, row * y - Screen.height / rowsCount / 2, 0), Quaternion.identity);
-                float w = (float)Screen.height / (float)rowsCount / objectSpriteWidth;
-                float h = (float)Screen.width / (float)objectsCount / objectSpritHeight;
+                float w = (float)Screen.height / rowsCount / objectSpriteWidth;
+                float h = (float)Screen.width / objectsCount / objectSpritHeight;
                 if (y < objectSpriteWidth || x < objectSpritHeight)
                 {
                     float factor = y > x ? h : w;
