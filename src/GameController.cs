@@ -107,7 +107,6 @@ public class GameController : MonoBehaviour
 
     private void HideExitControl()
     {
-        float size = Screen.height / 14;
         // The control is hidden by moving it to a point far outside any usual screen, not by
         // disabling it, so its size and components stay as they are.
         exitTransform.SetPositionAndRotation(new Vector3(3111, 3111, 0), exitTransform.rotation);
@@ -227,7 +226,6 @@ public class GameController : MonoBehaviour
     private void HideBackToMainMenuControl()
     {
         this.ShowExitControl();
-        float size = Screen.height / 14;
         backTransform.SetPositionAndRotation(new Vector3(3111, 3111, 0), backTransform.rotation);
     }
 
@@ -250,11 +248,8 @@ public class GameController : MonoBehaviour
         mainMenuInitialized = true;
         // Each slot is a sixth of the width (items plus 2), with 80 percent for the icon and 20
         // percent for the gap. At a width of 1200 the icon is 160 and the gap is 40.
-        int margin = Mathf.RoundToInt((Screen.width / (mainMenuItems + 2) * 0.8f));
-        int size = margin;
+        int itemSize = Mathf.RoundToInt((Screen.width / (mainMenuItems + 2) * 0.8f));
         int itemXSpacing = Mathf.RoundToInt((Screen.width / (mainMenuItems + 2) * 0.2f));
-        int totalIcons = mainMenuItems + 2;
-        int itemSize = Mathf.Min(margin, size);
         for (int i = 0; i < mainMenuItems; i++)
         {
             Transform item = Instantiate(menuItemPrefab);
@@ -749,8 +744,6 @@ public class GameController : MonoBehaviour
         for (int i = 1; i <= pettingMenuData.items.Length; i++)
         {
             MenuItemData item = pettingMenuData.items[i - 1];
-            int positionCoefX = i;
-            int positionCoefY = 1;
             if (item.children.Length > 0)
             {
                 for (int y = 1; y <= item.children.Length; y++)
@@ -792,7 +785,6 @@ public class GameController : MonoBehaviour
             return;
         }
         pettingMenuInitialized = true;
-        int iconsCount = pettingMenuData.items.Length + 2;
         int menuItemsCount = 6;
         // The icon size is a sixth of the screen height, and the margin is 30 percent of that. At
         // a height of 600 that gives 100 and 30.
@@ -826,7 +818,6 @@ public class GameController : MonoBehaviour
                 for (int y = 1; y <= item.children.Length; y++)
                 {
                     MenuItemData child = item.children[y - 1];
-                    iconsCount = item.children.Length + 2;
 
                     Transform instanceC = Instantiate(menuItemPrefab);
 

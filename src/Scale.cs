@@ -38,10 +38,9 @@ public class Scale : MonoBehaviour {
             float progress = Mathf.Abs(gameObject.transform.localScale.x - targetScale);
             if (progress > 0.0001)
             {
-                float fadeRate = FadeRate;
                 // The rate rises as scale drops below 1: at scale 0.5 it is FadeRate + 5, at 1 and
                 // above it is FadeRate.
-                fadeRate = Mathf.Max(FadeRate, -1 * (gameObject.transform.localScale.x * 10 - 10) + FadeRate);
+                float fadeRate = Mathf.Max(FadeRate, -1 * (gameObject.transform.localScale.x * 10 - 10) + FadeRate);
                 // The Lerp step clamps at 1, so a long frame jumps straight to the target.
                 float scale = Mathf.Lerp(gameObject.transform.localScale.x, targetScale, fadeRate* Time.deltaTime);
                 gameObject.transform.localScale = new Vector3(scale, scale, 0);                            
