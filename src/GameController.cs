@@ -80,9 +80,9 @@ public class GameController : MonoBehaviour
 
         // This uses integer division before rounding, so an odd height drops the half pixel. At a
         // height of 1080 the notice is 540 by 540.
-        int scoreMpifySize = Mathf.RoundToInt(Screen.height / 2);
-        bigBanana.GetComponent<Image>().rectTransform.sizeDelta = new Vector2(scoreMpifySize, scoreMpifySize);
-        scoreIncrease.GetComponent<Text>().rectTransform.sizeDelta = new Vector2(scoreMpifySize, scoreMpifySize);
+        int scoreNotificationSize = Mathf.RoundToInt(Screen.height / 2);
+        bigBanana.GetComponent<Image>().rectTransform.sizeDelta = new Vector2(scoreNotificationSize, scoreNotificationSize);
+        scoreIncrease.GetComponent<Text>().rectTransform.sizeDelta = new Vector2(scoreNotificationSize, scoreNotificationSize);
 
 
         // The main menu fills slots 0 to 3. Top-level care items are stored from index 1 upward,
@@ -463,11 +463,11 @@ public class GameController : MonoBehaviour
     /// Pieces are stacked 0.2 units apart above the monkey's position and parented under
     /// clearableParent, so the eating steps can remove them.
     /// </summary>
-    IEnumerator Eat(int consumables, Transform consumablePrefab, string consumableOT)
+    IEnumerator Eat(int consumables, Transform consumablePrefab, string consumableTag)
     {
         this.HidePettingItems();
         yield return new WaitForSeconds(2);
-        this.consumableObjectTag = consumableOT;
+        this.consumableObjectTag = consumableTag;
         for (int i = 0; i < consumables; i++)
         {
             Transform instance = Instantiate(consumablePrefab, new Vector3(monkey.transform.position.x, monkey.transform.position.y + i * 0.2f, 0), Quaternion.identity);
@@ -712,7 +712,7 @@ public class GameController : MonoBehaviour
     /// <summary>
     /// Every sub-item row is faded out first, so only one row is visible at a time.
     /// </summary>
-    private void ExtendPettingMenu(int menuItemName)
+    private void ExtendPettingMenu(int menuItemIndex)
     {
         Debug.Log("CALLED");
         for (int i = 0; i < 6; i++)
@@ -728,9 +728,9 @@ public class GameController : MonoBehaviour
 
         for (int y = 0; y < 6; y++)
         {
-            if (pettingMenuSubItems[menuItemName, y])
+            if (pettingMenuSubItems[menuItemIndex, y])
             {
-                pettingMenuSubItems[menuItemName, y].GetComponent<Scale>().FadeIn();
+                pettingMenuSubItems[menuItemIndex, y].GetComponent<Scale>().FadeIn();
             }
         }
     }

@@ -127,16 +127,16 @@ public class Spawner : MonoBehaviour
         ContextGroup g2 = contextGameMap.groups[group2 - 1];
 
         // The odd item is taken from any index of the other group.
-        int foreignIndex = g2.items[Random.Range(0, g2.items.Length)];
+        int foreignItem = g2.items[Random.Range(0, g2.items.Length)];
         //Generate predefined items
         int item;
         // Upper bound is excluded, so with 3 items the odd position is 1, 2 or 3.
-        int foreignlyPosition = Random.Range(1, rowsCount * objectsCount + 1);
+        int foreignPosition = Random.Range(1, rowsCount * objectsCount + 1);
         for (int i = 0; i < rowsCount * objectsCount; i++)
         {
-            if (i == foreignlyPosition - 1)
+            if (i == foreignPosition - 1)
             {
-                objects[i] = foreignIndex;
+                objects[i] = foreignItem;
                 continue;
             }
             item = g1.items[Random.Range(1, g1.items.Length + 1) - 1];
@@ -159,7 +159,7 @@ public class Spawner : MonoBehaviour
         }
         // The odd item's position doubles as its item ID, because IDs start at 1 and run in the
         // same order as the objects array.
-        firstMatching = foreignlyPosition;
+        firstMatching = foreignPosition;
 
         //Generation of animals area
         float x = Screen.width / objectsCount;
@@ -307,14 +307,14 @@ public class Spawner : MonoBehaviour
         deltaY = Mathf.RoundToInt(Screen.height / selectionfields * 0.98f);
         objectsCount = 1;
         rowsCount = selectionfields;
-        int check = objectsToCount;
+        int wrongNumber = objectsToCount;
         while (rightSelection == lastRightSelection) rightSelection = Random.Range(1, selections + 1);
         lastRightSelection = rightSelection;
 
         // Slot 0 holds the right count, so none of the wrong numbers can repeat it or each other.
-        int[] newNumbers1 = new int[selections + 1];
-        newNumbers1[0] = objectsToCount;
-        int newNumbers1Index = 1;
+        int[] shownNumbers = new int[selections + 1];
+        shownNumbers[0] = objectsToCount;
+        int shownNumbersIndex = 1;
         for (int row = 1; row <= selectionfields; row++)
         {
             Transform go;
@@ -353,10 +353,10 @@ public class Spawner : MonoBehaviour
             }//If it's wrong set some text
             else if (row != 1)
             {
-                while (newNumbers1.Contains(check)) check = Random.Range(1, 5);//Pick different number
-                newNumbers1[newNumbers1Index] = check;
-                newNumbers1Index += 1;
-                script.SetObjectText(check + "");
+                while (shownNumbers.Contains(wrongNumber)) wrongNumber = Random.Range(1, 5);//Pick different number
+                shownNumbers[shownNumbersIndex] = wrongNumber;
+                shownNumbersIndex += 1;
+                script.SetObjectText(wrongNumber + "");
             }
             if (row == 1) script.setObjectSource("Cards/" + objects[objectsToCount]);
 
